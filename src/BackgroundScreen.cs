@@ -105,7 +105,7 @@ namespace Pendoku
             Rectangle sourceRectangle = new Rectangle(0, 0, viewport.Width, viewport.Height);
             byte fade = TransitionAlpha;
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             // Tinting with the transition alpha as grey fades the picture from and to black during
             // transitions.

@@ -431,7 +431,7 @@ namespace Pendoku
         }
         public DataFile LoadPuzzleData(ContentManager content)
         {
-            string filePath = content.RootDirectory + "\\puzzles.dat";
+            string filePath = Path.Combine(content.RootDirectory, "puzzles.dat");
             if (!File.Exists(filePath)) return new DataFile();
             FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read);
             XmlSerializer mSerializer = new XmlSerializer(typeof(DataFile));
@@ -951,9 +951,9 @@ namespace Pendoku
         public override void Draw(GameTime gameTime)
         {
             spriteBatch = ScreenManager.SpriteBatch;
-            Color white = new Color(255, 255, 255, TransitionAlpha);
+            Color white = new Color(255, 255, 255, (int)TransitionAlpha);
            
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             white = drawGridBorder(white);
 

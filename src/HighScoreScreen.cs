@@ -70,9 +70,9 @@ namespace Pendoku
 
 
             
-            tWhite = new Color(255, 255, 255, alpha);
-            tSilver = new Color(192, 192, 192, alpha);
-            tBlack = new Color(0, 0, 0, alpha);
+            tWhite = new Color(255, 255, 255, (int)alpha);
+            tSilver = new Color(192, 192, 192, (int)alpha);
+            tBlack = new Color(0, 0, 0, (int)alpha);
             TransitionOnTime = TimeSpan.FromSeconds(0.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
             safeToDraw = true;
@@ -116,9 +116,9 @@ namespace Pendoku
             MenuEntries.Add(mainMenuItem);
 
 
-            tWhite = new Color(255, 255, 255, alpha);
-            tSilver = new Color(192, 192, 192, alpha);
-            tBlack = new Color(0, 0, 0, alpha);
+            tWhite = new Color(255, 255, 255, (int)alpha);
+            tSilver = new Color(192, 192, 192, (int)alpha);
+            tBlack = new Color(0, 0, 0, (int)alpha);
             TransitionOnTime = TimeSpan.FromSeconds(0.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
 
@@ -479,9 +479,9 @@ namespace Pendoku
 
             // Shared static colours are rebuilt each update from the transition alpha. alpha
             // starts at 0, so these colours are fully transparent until the first update.
-            tWhite = new Color(255, 255, 255, alpha);
-            tSilver = new Color(192, 192, 192, alpha);
-            tBlack = new Color(0, 0, 0, alpha);
+            tWhite = new Color(255, 255, 255, (int)alpha);
+            tSilver = new Color(192, 192, 192, (int)alpha);
+            tBlack = new Color(0, 0, 0, (int)alpha);
             // Checked on every update until Devious is unlocked. Once it is set, the check stops.
             if (myHSDiff == OptionsMenuScreen.Difficulty.Difficult &&
                     !PendokuGame.prefs.DeviousUnlocked)

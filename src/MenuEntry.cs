@@ -120,7 +120,7 @@ namespace Pendoku
         /// </summary>
         public virtual void Draw(MenuScreen screen, bool isSelected, GameTime gameTime)
         {
-            Color color = BackgroundScreen.BGColor[BackgroundScreen.BG];
+            Color color = BackgroundScreen.BGColor[(int)BackgroundScreen.BG];
             double time = gameTime.TotalGameTime.TotalSeconds;
 
             // pulsate runs from 0 to 2 with a period of 2π/6, about 1.05 seconds. Halving it gives
@@ -158,9 +158,9 @@ namespace Pendoku
                     (int)(origin.Y * 2)
                 );
                 // The box is submitted before the text, so the text lands over it.
-                spriteBatch.Draw(ScreenManager.Blah, box, new Color(BackgroundScreen.BGColor[BackgroundScreen.BG], 1f));
+                spriteBatch.Draw(ScreenManager.Blah, box, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
                 // Selected text blends between white and the background colour as pulsate swings.
-                color = Color.Lerp(Color.White, BackgroundScreen.BGColor[BackgroundScreen.BG], pulsate / 2);
+                color = Color.Lerp(Color.White, BackgroundScreen.BGColor[(int)BackgroundScreen.BG], pulsate / 2);
                 scale = 1.25f;
             }
 
@@ -220,7 +220,7 @@ namespace Pendoku
         public override void Draw(MenuScreen screen, bool isSelected, GameTime gameTime)
         {
 
-            Color color = BackgroundScreen.BGColor[BackgroundScreen.BG];
+            Color color = BackgroundScreen.BGColor[(int)BackgroundScreen.BG];
             double time = gameTime.TotalGameTime.TotalSeconds;
 
             float pulsate = (float)Math.Sin(time * 6) + 1;
@@ -229,7 +229,7 @@ namespace Pendoku
 
             if (isSelected)
             {
-                color = Color.Lerp(Color.White, BackgroundScreen.BGColor[BackgroundScreen.BG], pulsate / 2);
+                color = Color.Lerp(Color.White, BackgroundScreen.BGColor[(int)BackgroundScreen.BG], pulsate / 2);
                 scale = 1.25f;
             }
             // Alpha is applied after the pulse colour here, so the selected text still fades with
@@ -254,7 +254,7 @@ namespace Pendoku
                     (int)(origin.X * 3),
                     (int)(origin.Y * 2)
                 );
-                spriteBatch.Draw(ScreenManager.Blah, box, new Color(BackgroundScreen.BGColor[BackgroundScreen.BG], 1f));
+                spriteBatch.Draw(ScreenManager.Blah, box, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
             }
 
             spriteBatch.DrawString(font, text, position, cBlack, 0,
@@ -285,12 +285,12 @@ namespace Pendoku
                 // cut rather than squashed as the level drops.
                 area = new Rectangle(0, 0, (int)(level * 200), 100);
 
-                color = Color.Lerp(Color.White, BackgroundScreen.BGColor[BackgroundScreen.BG], pulsate / 2);
+                color = Color.Lerp(Color.White, BackgroundScreen.BGColor[(int)BackgroundScreen.BG], pulsate / 2);
                 scale = 1.25f;
 
                 // The empty background is drawn first so the fill lies on top of it.
                 spriteBatch.Draw(ScreenManager.VolumeEmpty, sliderBG, default(Rectangle?), new Color(Color.White, screen.TransitionAlpha));
-                spriteBatch.Draw(ScreenManager.VolumeFull, slider, area, new Color(BackgroundScreen.BGColor[BackgroundScreen.BG], screen.TransitionAlpha));
+                spriteBatch.Draw(ScreenManager.VolumeFull, slider, area, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], screen.TransitionAlpha));
             }
         }
     }

@@ -259,7 +259,7 @@ namespace Pendoku
             // Half the measured size as origin centres the title on titlePosition.
             Vector2 titleOrigin = font.MeasureString(menuTitle) / 2;
             // Alpha follows TransitionAlpha, so the title fades in and out with the screen.
-            Color titleColor = new Color(192, 192, 192, TransitionAlpha);
+            Color titleColor = new Color(192, 192, 192, (int)TransitionAlpha);
             float titleScale = 1.75f;
 
 

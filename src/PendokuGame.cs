@@ -160,6 +160,7 @@ namespace Pendoku
 
 
             Components.Add(new GamerServicesComponent(this));
+            Components.Add(new NetworkHighScoresComponent(this));
 
             Content.RootDirectory = "Content";
 
@@ -565,8 +566,6 @@ namespace Pendoku
                         fsdm.Height;
                     e.GraphicsDeviceInformation.PresentationParameters.BackBufferWidth =
                         fsdm.Width;
-                    e.GraphicsDeviceInformation.PresentationParameters.FullScreenRefreshRateInHz =
-                        fsdm.RefreshRate;
                     e.GraphicsDeviceInformation.PresentationParameters.IsFullScreen = true;
                 }
             }

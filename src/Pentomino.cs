@@ -538,7 +538,7 @@ namespace Pendoku
 
 
                         sourceRect = new Rectangle(0, 0, 40, 40);
-                        s.Draw(GameplayScreen.Screws, destRect, new Color(255, 255, 255, alpha));
+                        s.Draw(GameplayScreen.Screws, destRect, new Color(255, 255, 255, (int)alpha));
                     }
                 }
             }
@@ -557,13 +557,13 @@ namespace Pendoku
                         Rectangle destRect = new Rectangle(screenX+40*i,
                             screenY+40*j,40,40);
 
-                        s.Draw(GameplayScreen.Digits, destRect,sourceRect,new Color(220,220,220,alpha));
+                        s.Draw(GameplayScreen.Digits, destRect,sourceRect,new Color(220,220,220,(int)alpha));
 
                         //if it's locked, draw the lock as in DrawLocked
                         if (locked)
                         {
                             sourceRect = new Rectangle(0, 0, 40, 40);
-                            s.Draw(GameplayScreen.Screws, destRect, new Color(255, 255, 255, alpha));
+                            s.Draw(GameplayScreen.Screws, destRect, new Color(255, 255, 255, (int)alpha));
                         }
                     }
 
@@ -601,7 +601,7 @@ namespace Pendoku
                         Matrix m = Matrix.CreateRotationZ(rotAngle);
                         Vector2 dest = Vector2.Transform(tmpDest, m);
                         dest += origin;
-                        s.Draw(GameplayScreen.Tiles, dest, sourceRect, new Color(160,170,180,alpha),rotAngle,origin,1.0f,SpriteEffects.None,0.0f);
+                        s.Draw(GameplayScreen.Tiles, dest, sourceRect, new Color(160,170,180,(int)alpha),rotAngle,origin,1.0f,SpriteEffects.None,0.0f);
 
                         if (!PendokuGame.prefs.PuzzleMode)
                         {
@@ -610,7 +610,7 @@ namespace Pendoku
                             destRect = new Rectangle(screenX + 40 * i,
                                 screenY + 40 * j, 40, 40);
 
-                            s.Draw(GameplayScreen.Digits, dest, sourceRect, new Color(220, 220, 220, alpha), rotAngle, origin, 1.0f, SpriteEffects.None, 0.0f);
+                            s.Draw(GameplayScreen.Digits, dest, sourceRect, new Color(220, 220, 220, (int)alpha), rotAngle, origin, 1.0f, SpriteEffects.None, 0.0f);
                         }
                     }
 
@@ -637,7 +637,7 @@ namespace Pendoku
                         Vector2 dest = Vector2.Transform(tmpDest, m);
                         dest += origin;
 
-                        s.Draw(GameplayScreen.Tiles, dest,sourceRect , new Color(255,255,255,alpha),rotAngle,origin,1.0f,SpriteEffects.None,0.0f);
+                        s.Draw(GameplayScreen.Tiles, dest,sourceRect , new Color(255,255,255,(int)alpha),rotAngle,origin,1.0f,SpriteEffects.None,0.0f);
 
                         if (!PendokuGame.prefs.PuzzleMode)
                         {
@@ -646,7 +646,7 @@ namespace Pendoku
                             destRect = new Rectangle(screenX + 40 * i,
                                 screenY + 40 * j, 40, 40);
 
-                            s.Draw(GameplayScreen.Digits, dest, sourceRect, new Color(255, 255, 255, alpha), rotAngle, origin, 1.0f, SpriteEffects.None, 0.0f);
+                            s.Draw(GameplayScreen.Digits, dest, sourceRect, new Color(255, 255, 255, (int)alpha), rotAngle, origin, 1.0f, SpriteEffects.None, 0.0f);
                         }
                     }
 

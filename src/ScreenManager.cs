@@ -37,7 +37,6 @@ namespace Pendoku
         public static float WidthRatio, HeightRatio;
 
         RenderTarget2D drawBuffer;
-        DepthStencilBuffer drawDepthBuffer;
 
         bool isInitialized;
 
@@ -117,10 +116,8 @@ namespace Pendoku
             // Every screen draws into this fixed 1280x720 buffer, so screen code uses 1280x720
             // coordinates whatever the window size. EndDrawScaling scales the result into the
             // window.
-            drawBuffer = new RenderTarget2D(this.GraphicsDevice, 1280, 720, 1, SurfaceFormat.Color, pp.MultiSampleType, pp.MultiSampleQuality);
-            // The depth buffer is made at the same 1280x720 size and multisample settings as the
-            // render target, so the two can be bound together while screens draw.
-            drawDepthBuffer = new DepthStencilBuffer(this.GraphicsDevice, 1280, 720, pp.AutoDepthStencilFormat, pp.MultiSampleType,pp.MultiSampleQuality);
+            // Its depth buffer is made with it, at the same size and multisample settings.
+            drawBuffer = new RenderTarget2D(this.GraphicsDevice, 1280, 720, false, SurfaceFormat.Color, pp.DepthStencilFormat, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
             
             // Tell each of the screens to load their content.
             foreach (GameScreen screen in screens)
@@ -271,8 +268,7 @@ namespace Pendoku
             // set the render target to the Render Target2D
             if (drawBuffer != null)
             {
-                this.GraphicsDevice.SetRenderTarget(0, drawBuffer);
-                this.GraphicsDevice.DepthStencilBuffer = drawDepthBuffer;
+                this.GraphicsDevice.SetRenderTarget(drawBuffer);
             }
         }
         private void EndDrawScaling()
@@ -283,11 +279,9 @@ namespace Pendoku
             // The following code uses the Render Target2D texture to draw itself to the
             // display window.
 
-            this.GraphicsDevice.DepthStencilBuffer = null;
-
             // Now that we are done drawing our frame, set the render target once again 
             // to be the Texture2D (this will allow us to draw the scene to the display window).
-            this.GraphicsDevice.SetRenderTarget(0, null);
+            this.GraphicsDevice.SetRenderTarget(null);
 
             PresentationParameters pp = this.GraphicsDevice.PresentationParameters;
             float windowaspect = ((float)pp.BackBufferWidth / (float)pp.BackBufferHeight);
@@ -314,18 +308,18 @@ namespace Pendoku
             // Clears the back buffer so the letterbox or pillarbox bars come out black.
             GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1.0f, 0);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             if (PendokuGame.prefs.Frobnicate)
             {
                 Vector2 screenCenter = new Vector2(rectangle.Center.X, rectangle.Center.Y);
 
                 // Rotated by 180 degrees and mirrored horizontally
-                spriteBatch.Draw(drawBuffer.GetTexture(), rectangle, null, Color.White, MathHelper.Pi, new Vector2(drawBuffer.Width, drawBuffer.Height), SpriteEffects.FlipHorizontally, 0.0f);
+                spriteBatch.Draw(drawBuffer, rectangle, null, Color.White, MathHelper.Pi, new Vector2(drawBuffer.Width, drawBuffer.Height), SpriteEffects.FlipHorizontally, 0.0f);
             }
             else
             {
-                spriteBatch.Draw(drawBuffer.GetTexture(), rectangle, Color.White);
+                spriteBatch.Draw(drawBuffer, rectangle, Color.White);
             }
             spriteBatch.End(); 
 
@@ -378,7 +372,7 @@ namespace Pendoku
 
             spriteBatch.Draw(blankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (byte)alpha));
+                             new Color(0, 0, 0, (int)alpha));
 
             spriteBatch.End();
         }

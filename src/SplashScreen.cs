@@ -120,9 +120,9 @@ namespace Pendoku
             float Pulsate = (float)Math.Sin(Time * 3) + 1;
 
             // Fade the popup alpha during transitions.
-            Microsoft.Xna.Framework.Graphics.Color color = new Microsoft.Xna.Framework.Graphics.Color(TransitionAlpha, TransitionAlpha, TransitionAlpha);
+            Microsoft.Xna.Framework.Color color = new Microsoft.Xna.Framework.Color(TransitionAlpha, TransitionAlpha, TransitionAlpha);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             spriteBatch.Draw(SplashTexture, fullscreen, color);
             // Alpha pulses independently of TransitionAlpha, so the prompt does not fade with the
