@@ -105,7 +105,7 @@ namespace Pendoku
             Rectangle sourceRectangle = new Rectangle(0, 0, viewport.Width, viewport.Height);
             byte fade = TransitionAlpha;
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Tinting with the transition alpha as grey fades the picture from and to black during
             // transitions.

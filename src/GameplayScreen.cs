@@ -953,7 +953,7 @@ namespace Pendoku
             spriteBatch = ScreenManager.SpriteBatch;
             Color white = new Color(255, 255, 255, (int)TransitionAlpha);
            
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             white = drawGridBorder(white);
 

@@ -308,7 +308,7 @@ namespace Pendoku
             // Clears the back buffer so the letterbox or pillarbox bars come out black.
             GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1.0f, 0);
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if (PendokuGame.prefs.Frobnicate)
             {

@@ -122,7 +122,7 @@ namespace Pendoku
             // Fade the popup alpha during transitions.
             Microsoft.Xna.Framework.Color color = new Microsoft.Xna.Framework.Color(TransitionAlpha, TransitionAlpha, TransitionAlpha);
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(SplashTexture, fullscreen, color);
             // Alpha pulses independently of TransitionAlpha, so the prompt does not fade with the
