@@ -1,0 +1,40 @@
+using System.Linq;
+using Xunit;
+
+namespace Pendoku.Tests
+{
+    [Collection("Game")]
+    public class StartTests
+    {
+        readonly GameHarness game;
+
+        public StartTests(GameHarness game) { this.game = game; }
+
+        [Fact]
+        public void PressingAOnThePadLeavesTheSplashForTheMainMenu()
+        {
+            MenuScreen.deleteSavedGameStatic();
+            LoadingScreen.Load(game.ScreenManager, false, new SplashScreen());
+            game.WaitFor<SplashScreen>();
+            game.Frames(10);
+            Assert.IsType<SplashScreen>(game.ScreenManager.GetScreens().Last());
+
+            VirtualPad.SetButton(VirtualPad.A, true);
+            game.Frames(3);
+            VirtualPad.SetButton(VirtualPad.A, false);
+
+            MainMenuScreen menu = game.WaitFor<MainMenuScreen>();
+            Assert.Contains(game.ScreenManager.GetScreens(), s => s is BackgroundScreen);
+            Assert.True(PendokuGame.loadSettingsComplete);
+            Assert.Equal(new[] { "New Game", "Options", "High Scores", "Instructions", "Credits", "Exit" },
+                         MenuTexts(menu));
+        }
+
+        internal static string[] MenuTexts(MenuScreen menu)
+        {
+            return ((System.Collections.Generic.IList<MenuEntry>)typeof(MenuScreen)
+                .GetProperty("MenuEntries", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(menu)).Select(e => e.Text).ToArray();
+        }
+    }
+}
