@@ -240,7 +240,7 @@ namespace Pendoku
 
                 if (PendokuGame.prefs.HighlightErrors)
                 {
-                    PendokuGame.prefs.HighlightErrors = false;
+                    PendokuGame.prefs.HighlightErrors = OptionsMenuScreen.highlightErrors = false;
                 }
             }
 

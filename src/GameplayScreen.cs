@@ -441,7 +441,7 @@ namespace Pendoku
         }
         public PuzzleData PickPuzzleFromData(DataFile data)
         {
-            int picked = rng.Next(0, data.puzzles.Count - 1);
+            int picked = rng.Next(0, data.puzzles.Count);
             for (int i = 0; i < 16; i++)
             {
                 for (int row = 0; row < 3; row++)
@@ -660,7 +660,7 @@ namespace Pendoku
                     if (gamepadState.Buttons.A == ButtonState.Pressed || gamepadState.Buttons.X == ButtonState.Pressed)
                         PickUpPiece(true);
                     else if (gamepadState.Buttons.A == ButtonState.Released && gamepadState.Buttons.X == ButtonState.Released &&
-                        whichPieceAmIHolding > -1)
+                        whichPieceAmIHolding != -1)
                         SetDownPiece(whichPieceAmIHolding, true);
 
                     if (gamepadState.Buttons.RightShoulder == ButtonState.Pressed || gamepadState.Triggers.Right >= 0.5f)

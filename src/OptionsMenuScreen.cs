@@ -207,7 +207,7 @@ namespace Pendoku
 			// Error highlighting and puzzle mode are kept exclusive: turning highlighting on turns
 			// puzzle mode off.
 			if((highlightErrors) && (PendokuGame.prefs.PuzzleMode))
-				PendokuGame.prefs.PuzzleMode = false;
+				PendokuGame.prefs.PuzzleMode = CheatMenuScreen.puzzleMode = false;
 
             SetMenuEntryText();
         }

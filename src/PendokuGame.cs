@@ -384,11 +384,10 @@ namespace Pendoku
         public static void deviceNeedsFixed()
         {
             string button1 = AButton + ": Yes " + BButton + ": No";
-            // This box is built and its handlers wired, but it is not passed to
-            // ScreenManager.AddScreen here.
             MessageBoxScreen confirmSignInMessageBox = new MessageBoxScreen("No storage device selected!", "Select one now?", button1);
             confirmSignInMessageBox.Accepted += pickDeviceYes;
             confirmSignInMessageBox.Cancelled += pickDeviceNo;
+            Program.game.screenManager.AddScreen(confirmSignInMessageBox);
         }
 
         private static void pickDeviceYes(object sender, EventArgs e)

@@ -140,9 +140,8 @@ namespace Pendoku
         void SetMenuEntryText()
         {
             difficultyMenuEntry.Text = "Difficulty: " + currentDifficulty;
-            // This uses the screen's highlightErrors field, but selecting the entry updates only
-            // the entry's text and the prefs.
-            highlightErrorsMenuEntry.Text = "Highlight Errors: " + (highlightErrors ? "on" : "off");
+            OptionsMenuScreen.currentDifficulty = (OptionsMenuScreen.Difficulty)currentDifficulty;
+            highlightErrorsMenuEntry.Text = "Highlight Errors: " + (PendokuGame.prefs.HighlightErrors ? "on" : "off");
         }
 
         /// <summary>
