@@ -85,9 +85,36 @@ namespace Pendoku.Tests
             return WaitFor<MainMenuScreen>();
         }
 
+        internal static string[] Texts(MenuScreen menu)
+        {
+            return ((System.Collections.Generic.IList<MenuEntry>)typeof(MenuScreen)
+                .GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(menu)).Select(e => e.Text).ToArray();
+        }
+
+        internal static string[] Lines(MessageBoxScreen box)
+        {
+            return ((System.Collections.Generic.List<string>)typeof(MessageBoxScreen)
+                .GetField("msgTxt", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box)).ToArray();
+        }
+
+        /// <summary>Moves the menu's selection to the entry whose text starts so, and presses A.</summary>
+        internal void Choose(MenuScreen menu, string text)
+        {
+            menu.selectedEntry = Array.FindIndex(Texts(menu), t => t.StartsWith(text));
+            Assert.True(menu.selectedEntry >= 0, text + " is not in " + string.Join(", ", Texts(menu)));
+            Press(Buttons.A);
+        }
+
         public bool ExitRequested
         {
             get { return (bool)typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game); }
+        }
+
+        /// <summary>The game was told to quit; the test run goes on with it.</summary>
+        public void CancelExit()
+        {
+            typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Game, false);
         }
 
         public void Dispose()

@@ -202,6 +202,7 @@ namespace Pendoku.Tests
             game.WaitFor<HighScoreScreen>();
             Assert.Contains(HighScoreScreen.MyHighScore, PendokuGame.scores.DifList);
             Assert.Equal(time, HighScoreScreen.MyHighScore.TimeInMS);
+            game.MainMenu();
         }
     }
 }

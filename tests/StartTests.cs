@@ -27,14 +27,7 @@ namespace Pendoku.Tests
             Assert.Contains(game.ScreenManager.GetScreens(), s => s is BackgroundScreen);
             Assert.True(PendokuGame.loadSettingsComplete);
             Assert.Equal(new[] { "New Game", "Options", "High Scores", "Instructions", "Credits", "Exit" },
-                         MenuTexts(menu));
-        }
-
-        internal static string[] MenuTexts(MenuScreen menu)
-        {
-            return ((System.Collections.Generic.IList<MenuEntry>)typeof(MenuScreen)
-                .GetProperty("MenuEntries", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .GetValue(menu)).Select(e => e.Text).ToArray();
+                         GameHarness.Texts(menu));
         }
     }
 }
