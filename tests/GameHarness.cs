@@ -32,7 +32,13 @@ namespace Pendoku.Tests
 
             Frames(1);
             VirtualPad.Attach();
-            Frames(5);
+
+            // As a player starts: A on the splash screen loads the settings and brings the menu.
+            WaitFor<SplashScreen>();
+            VirtualPad.SetButton(VirtualPad.A, true);
+            Frames(2);
+            VirtualPad.SetButton(VirtualPad.A, false);
+            WaitFor<MainMenuScreen>();
         }
 
         public ScreenManager ScreenManager
