@@ -77,10 +77,14 @@ namespace Pendoku.Tests
             return input;
         }
 
-        /// <summary>Feeds one frame of pad input to the top screen, then lets the game run.</summary>
+        /// <summary>
+        /// Feeds one frame of pad input to the screen that has the focus (the topmost one coming
+        /// on or active, as ScreenManager picks it), then lets the game run.
+        /// </summary>
         public void Press(params Buttons[] buttons)
         {
-            ScreenManager.GetScreens().Last().HandleInput(Pad(buttons));
+            ScreenManager.GetScreens().Last(s => s.ScreenState == ScreenState.TransitionOn ||
+                                                 s.ScreenState == ScreenState.Active).HandleInput(Pad(buttons));
             Frames(2);
         }
 
