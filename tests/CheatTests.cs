@@ -137,5 +137,79 @@ namespace Pendoku.Tests
             Assert.Contains("Puzzle Mode: off", GameHarness.Texts(game.WaitFor<CheatMenuScreen>()));
             Toggle(game.WaitFor<CheatMenuScreen>(), "Frobnicate", false);
         }
+
+        Color[] Drawn()
+        {
+            game.Frames(1);
+            RenderTarget2D frame = (RenderTarget2D)typeof(ScreenManager)
+                .GetField("drawBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.ScreenManager);
+            Color[] pixels = new Color[1280 * 720];
+            frame.GetData(pixels);
+            return pixels;
+        }
+
+        static bool Dark(Color c) { return c.R < 40 && c.G < 40 && c.B < 40; }
+
+        [Fact]
+        public void EachModeChangesTheBoard()
+        {
+            PendokuGame.prefs.Frobnicate = PendokuGame.prefs.HeatherMode = PendokuGame.prefs.FuzzyMode = PendokuGame.prefs.InvisibleTiles =
+                PendokuGame.prefs.SymbolMode = PendokuGame.prefs.DebugMode = PendokuGame.prefs.PuzzleMode = false;
+            var art = new[] { ("SymbolMode", "digits_symbol", "Digits"), ("HeatherMode", "tiles_heart", "Tiles"), ("FuzzyMode", "tiles_fuzzy", "Tiles") };
+            foreach (var (mode, asset, field) in art)
+            {
+                FieldInfo pref = typeof(PendokuGame.PrefFile).GetField(mode);
+                object prefs = PendokuGame.prefs;
+                pref.SetValue(prefs, true);
+                PendokuGame.prefs = (PendokuGame.PrefFile)prefs;
+                PlayTests.NewGame(game, 0, false);
+                Assert.Equal(asset, ((Texture2D)typeof(GameplayScreen).GetField(field).GetValue(null)).Name);
+                pref.SetValue(prefs, false);
+                PendokuGame.prefs = (PendokuGame.PrefFile)prefs;
+            }
+
+            PlayTests.NewGame(game, 0, false);
+            game.Frames(100);
+            Pentomino locked = PlayTests.Pieces.First(p => p.Locked);
+            int cell = Enumerable.Range(0, 9).First(k => locked.contents[k / 3, k % 3] > 0);
+            int tileX = locked.ScreenX + 40 * (cell % 3) + 4, tileY = locked.ScreenY + 40 * (cell / 3) + 20;
+            int centreX = GameplayScreen.GridLeft + 160 + 4, centreY = GameplayScreen.GridTop + 160 + 20;
+            Point empty = Enumerable.Range(0, 81).Select(k => new Point(k % 9, k / 9)).First(c => GameplayScreen.sGrid[c.Y, c.X] == 0);
+            Func<Color[], bool> blueInEmptyCell = px => Enumerable.Range(0, 400).Select(k => px[(GameplayScreen.GridTop + 40 * empty.Y + k / 20) * 1280 +
+                GameplayScreen.GridLeft + 40 * empty.X + k % 20]).Any(c => c.B > 150 && c.R < 100);
+
+            Color[] plain = Drawn();
+            Assert.False(Dark(plain[tileY * 1280 + tileX]));
+            Assert.True(Dark(plain[centreY * 1280 + centreX]));
+            Assert.False(blueInEmptyCell(plain));
+
+            PendokuGame.prefs.InvisibleTiles = true;
+            Assert.True(Dark(Drawn()[tileY * 1280 + tileX]));        // no tile under the digits
+            PendokuGame.prefs.InvisibleTiles = false;
+
+            PendokuGame.prefs.PuzzleMode = true;
+            Assert.False(Dark(Drawn()[centreY * 1280 + centreX]));   // the centre is a tile, not a digit
+            PendokuGame.prefs.PuzzleMode = false;
+
+            PendokuGame.prefs.DebugMode = true;
+            Assert.True(blueInEmptyCell(Drawn()));                  // empty cells read 0 in blue
+            PendokuGame.prefs.DebugMode = false;
+
+            // Frobnicate turns the whole frame over on its way to the window.
+            PendokuGame.prefs.Frobnicate = true;
+            Color[] frame = Drawn();
+            Color[] window = new Color[1280 * 720];
+            game.Game.GraphicsDevice.GetBackBufferData(window);
+            PendokuGame.prefs.Frobnicate = false;
+            int flipped = 0, straight = 0;
+            for (int y = 0; y < 720; y++)
+                for (int x = 0; x < 1280; x++)
+                {
+                    bool dark = Dark(window[y * 1280 + x]);
+                    if (dark != Dark(frame[(719 - y) * 1280 + x])) flipped++;
+                    if (dark != Dark(frame[y * 1280 + x])) straight++;
+                }
+            Assert.True(flipped * 20 < straight, flipped + " pixels differ from the turned frame, " + straight + " from the frame");
+        }
     }
 }
