@@ -70,12 +70,25 @@ namespace Pendoku.Tests
         /// <summary>Holds A over the piece, moves the hand so the piece sits at the cell, releases.</summary>
         internal static void Drag(GameplayScreen screen, Pentomino p, int boardX, int boardY)
         {
+            Move(screen, p, GameplayScreen.GridLeft + 40 * (boardX - 1), GameplayScreen.GridTop + 40 * (boardY - 1));
+        }
+
+        /// <summary>
+        /// Puts a piece in the open to the right of the board, where turning it about the hand
+        /// cannot carry it over the grid (a piece that ends a turn over the grid drops in).
+        /// </summary>
+        static void Clear(GameplayScreen screen, Pentomino p)
+        {
+            Move(screen, p, 1040, 300);
+        }
+
+        static void Move(GameplayScreen screen, Pentomino p, int targetX, int targetY)
+        {
             Point grab = Grab(p).Value;
             GameplayScreen.playerPosition = new Vector2(grab.X, grab.Y);
             screen.HandleInput(GameHarness.Pad(Buttons.A));
             Assert.Same(p, Pieces[GameplayScreen.whichPieceAmIHolding]);
 
-            int targetX = GameplayScreen.GridLeft + 40 * (boardX - 1), targetY = GameplayScreen.GridTop + 40 * (boardY - 1);
             GameplayScreen.playerPosition += new Vector2(targetX - p.ScreenX, targetY - p.ScreenY);
             screen.HandleInput(GameHarness.Pad(Buttons.A));
             screen.HandleInput(GameHarness.Pad());
@@ -97,10 +110,14 @@ namespace Pendoku.Tests
             Pentomino p;
             while ((p = Pieces.FirstOrDefault(x => !x.Locked && x.BoardX < 0 && Grab(x) != null)) != null)
             {
-                Point? spot;
-                int turns = 0;
-                while ((spot = SolutionSpot(p)) == null && turns++ < 4)
+                Point? spot = SolutionSpot(p);
+                if (spot == null)
+                    Clear(screen, p);
+                for (int turns = 0; spot == null && turns < 3; turns++)
+                {
                     Turn(game, screen, p, Buttons.RightShoulder);
+                    spot = SolutionSpot(p);
+                }
                 Assert.NotNull(spot);
                 Drag(screen, p, spot.Value.X, spot.Value.Y);
             }
@@ -113,6 +130,7 @@ namespace Pendoku.Tests
             game.Frames(30);
             Assert.Contains(0, GameplayScreen.sGrid.Cast<int>());
             Pentomino p = Pieces.First(x => !x.Locked && Grab(x) != null);
+            Clear(screen, p);
             int[,] before = (int[,])p.contents.Clone();
 
             Turn(game, screen, p, Buttons.RightShoulder);

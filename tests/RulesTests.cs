@@ -142,8 +142,10 @@ namespace Pendoku.Tests
             PendokuGame.prefs.DebugMode = false;
             PendokuGame.prefs.Difficulty = 1;
             PendokuGame.scores.MedList = Times(Enumerable.Range(1, 50).Select(i => i * 1000).ToArray());
+            PendokuGame.prefs.SymbolMode = true;
 
             new HighScoreScreen(2500, false, OptionsMenuScreen.Difficulty.Medium);
+            PendokuGame.prefs.SymbolMode = false;
 
             List<PendokuGame.HighScore> list = PendokuGame.scores.MedList;
             Assert.Equal(50, list.Count);
@@ -152,6 +154,7 @@ namespace Pendoku.Tests
             Assert.Equal(list.Select(s => s.TimeInMS).OrderBy(t => t), list.Select(s => s.TimeInMS));
             Assert.Equal("Anonymous", list[2].Name);
             Assert.True(list[2].HighlightErrors);   // the badge: highlighting was not used
+            Assert.True(list[2].Symboled && !list[2].Frobnicated);
         }
 
         [Fact]
