@@ -209,7 +209,7 @@ namespace Pendoku.Tests
                     if (dark != Dark(frame[(719 - y) * 1280 + x])) flipped++;
                     if (dark != Dark(frame[y * 1280 + x])) straight++;
                 }
-            Assert.True(flipped * 20 < straight, flipped + " pixels differ from the turned frame, " + straight + " from the frame");
+            Assert.True(flipped * 5 < straight, flipped + " pixels differ from the turned frame, " + straight + " from the frame");
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -47,9 +48,10 @@ namespace Pendoku.Tests
             return null;
         }
 
-        /// <summary>A centre cell where the piece's digits match the solution on empty cells.</summary>
-        static Point? SolutionSpot(Pentomino p)
+        /// <summary>Centre cells where these digits match the solution on empty cells.</summary>
+        static List<Point> Spots(int[,] contents)
         {
+            List<Point> spots = new List<Point>();
             for (int by = 0; by < 9; by++)
                 for (int bx = 0; bx < 9; bx++)
                 {
@@ -57,14 +59,39 @@ namespace Pendoku.Tests
                     for (int j = 0; j < 3 && fits; j++)
                         for (int i = 0; i < 3 && fits; i++)
                         {
-                            if (p.contents[j, i] == 0) continue;
+                            if (contents[j, i] == 0) continue;
                             int r = by - 1 + j, c = bx - 1 + i;
                             fits = r >= 0 && r < 9 && c >= 0 && c < 9 && GameplayScreen.sGrid[r, c] == 0 &&
-                                   GameplayScreen.solution[r, c] == p.contents[j, i];
+                                   GameplayScreen.solution[r, c] == contents[j, i];
                         }
-                    if (fits) return new Point(bx, by);
+                    if (fits) spots.Add(new Point(bx, by));
                 }
-            return null;
+            return spots;
+        }
+
+        static Point? SolutionSpot(Pentomino p)
+        {
+            return Spots(p.contents).Cast<Point?>().FirstOrDefault();
+        }
+
+        /// <summary>Each (clockwise turns, centre cell) that puts the piece where the solution has its digits.</summary>
+        static List<(int turns, Point spot)> Places(Pentomino p)
+        {
+            Pentomino probe = new Pentomino { contents = (int[,])p.contents.Clone() };
+            List<(int, Point)> places = new List<(int, Point)>();
+            for (int turns = 0; turns < 4; turns++, probe.rotateClockwise())
+                places.AddRange(Spots(probe.contents).Select(spot => (turns, spot)));
+            return places;
+        }
+
+        /// <summary>Places the piece: turned clear of the board if it must turn, then dragged in.</summary>
+        static void Place(GameHarness game, GameplayScreen screen, Pentomino p, int turns, Point spot)
+        {
+            if (turns > 0)
+                Clear(screen, p);
+            for (int t = 0; t < turns; t++)
+                Turn(game, screen, p, Buttons.RightShoulder);
+            Drag(screen, p, spot.X, spot.Y);
         }
 
         /// <summary>Holds A over the piece, moves the hand so the piece sits at the cell, releases.</summary>
@@ -106,20 +133,15 @@ namespace Pendoku.Tests
 
         internal static void Solve(GameHarness game, GameplayScreen screen)
         {
-            // A piece under others waits until they have gone onto the board.
-            Pentomino p;
-            while ((p = Pieces.FirstOrDefault(x => !x.Locked && x.BoardX < 0 && Grab(x) != null)) != null)
+            // A piece whose digits fit one place only goes first; a piece under others waits
+            // until they have gone onto the board.
+            Pentomino[] loose;
+            while ((loose = Pieces.Where(x => !x.Locked && x.BoardX < 0).ToArray()).Length > 0)
             {
-                Point? spot = SolutionSpot(p);
-                if (spot == null)
-                    Clear(screen, p);
-                for (int turns = 0; spot == null && turns < 3; turns++)
-                {
-                    Turn(game, screen, p, Buttons.RightShoulder);
-                    spot = SolutionSpot(p);
-                }
-                Assert.NotNull(spot);
-                Drag(screen, p, spot.Value.X, spot.Value.Y);
+                var next = loose.Where(x => Grab(x) != null).Select(x => (piece: x, places: Places(x)))
+                                .OrderBy(c => c.places.Count == 1 ? 0 : 1).First();
+                Assert.NotEmpty(next.places);
+                Place(game, screen, next.piece, next.places[0].turns, next.places[0].spot);
             }
         }
 
@@ -138,10 +160,8 @@ namespace Pendoku.Tests
             Turn(game, screen, p, Buttons.LeftShoulder);
             Assert.Equal(before, p.contents);
 
-            for (int turns = 0; SolutionSpot(p) == null && turns < 4; turns++)
-                Turn(game, screen, p, Buttons.RightShoulder);
-            Point spot = SolutionSpot(p).Value;
-            Drag(screen, p, spot.X, spot.Y);
+            var (turns, spot) = Places(p).First();
+            Place(game, screen, p, turns, spot);
 
             Assert.Equal(spot, new Point(p.BoardX, p.BoardY));
             Assert.Equal(GameplayScreen.GridLeft + 40 * (spot.X - 1), p.ScreenX);
