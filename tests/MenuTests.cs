@@ -1,5 +1,4 @@
 using System.Linq;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
