@@ -63,6 +63,8 @@ namespace Pendoku
             {
                 this.message = message;
             }
+            // Draw centres one line at a time, so each line of the message is one entry.
+            msgTxt.AddRange(this.message.Split('\n'));
 
             IsPopup = true;
 

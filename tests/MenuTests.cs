@@ -49,6 +49,12 @@ namespace Pendoku.Tests
             game.WaitFor<MessageBoxScreen>().HandleInput(GameHarness.Pad(Buttons.A));
             Assert.True(game.ExitRequested);
             game.CancelExit();
+
+            // A box made from one message and the usage text shows each of its lines.
+            game.ScreenManager.AddScreen(new MessageBoxScreen("Really?", true));
+            Assert.Equal(new[] { "Really?", "A button, Space, Enter = ok", "B button, Esc = cancel" },
+                         GameHarness.Lines(game.WaitFor<MessageBoxScreen>()));
+            game.Press(Buttons.B);
         }
 
         [Fact]
@@ -82,7 +88,8 @@ namespace Pendoku.Tests
             game.Choose(popup, "Highlight Errors");
             Assert.False(PendokuGame.prefs.HighlightErrors);
             Assert.Equal("Highlight Errors: Off", popup.highlightErrorsMenuEntry.Text);
-            game.Press(Buttons.DPadLeft);   // other entries keep the new text
+            popup.selectedEntry = 0;
+            game.Press(Buttons.DPadLeft);   // a new difficulty keeps the new text
             Assert.EndsWith("ff", popup.highlightErrorsMenuEntry.Text);
             PendokuGame.prefs.HighlightErrors = true;
         }
