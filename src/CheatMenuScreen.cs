@@ -376,10 +376,20 @@ namespace Pendoku
         //gets the data entered by the user  
         public void doneWithInput(IAsyncResult ar)
         {
-            // EndShowKeyboardInput returns null when the input is cancelled, and null matches no
-            // case below.
+            // EndShowKeyboardInput returns null when the input is cancelled, and null is never
+            // checked.
             mCheat = Guide.EndShowKeyboardInput(ar);
-            checkCheatCodes();
+        }
+
+        /// <summary>
+        /// The keyboard calls back on its own thread, so the code is checked here, on the game's
+        /// thread, where the menu and the screen list may change.
+        /// </summary>
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        {
+            if (!string.IsNullOrEmpty(mCheat))
+                checkCheatCodes();
+            base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
         }
 
 

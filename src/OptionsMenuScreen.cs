@@ -97,14 +97,24 @@ namespace Pendoku
 		public string mCheat;
 		private void CheatMenuEntrySelected(object sender, EventArgs e)
         {
-			// The keyboard prompt is asynchronous; the code is checked later in doneWithInput.
+			// The keyboard prompt is asynchronous; doneWithInput keeps the text and Update checks it.
 			Guide.BeginShowKeyboardInput(PlayerIndex.One,"Cheat Entry","Enter Cheat:",mCheat,doneWithInput,null);
         }
 		
 		public void doneWithInput(IAsyncResult ar)
 		{
 			mCheat = Guide.EndShowKeyboardInput(ar);
-			checkCheatCodes();
+		}
+
+		/// <summary>
+		/// The keyboard calls back on its own thread, so the code is checked here, on the game's
+		/// thread, where the menu and the screen list may change.
+		/// </summary>
+		public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+		{
+			if (!string.IsNullOrEmpty(mCheat))
+				checkCheatCodes();
+			base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 		}
 		
 		/// <summary>
@@ -292,7 +302,7 @@ namespace Pendoku
 		
 		void musicVolumeMenuEntryLefted(object sender, EventArgs e)
         {
-            // Volume moves in steps of 0.1 within 0.0 to 2.0; float steps can drift slightly off
+            // Volume moves in steps of 0.1 within 0.0 to 1.0; float steps can drift slightly off
             // exact tenths.
             musicVolumeMenuEntry.level -= 0.1f;
             if (musicVolumeMenuEntry.level < 0.0f)
@@ -304,10 +314,10 @@ namespace Pendoku
 
         void musicVolumeMenuEntryRighted(object sender, EventArgs e)
         {
-            // The upper limit is 2.0, not 1.0.
+            // The upper limit is 1.0, the media player's full volume.
             musicVolumeMenuEntry.level += 0.1f;
-            if (musicVolumeMenuEntry.level > 2.0f)
-                musicVolumeMenuEntry.level = 2.0f;
+            if (musicVolumeMenuEntry.level > 1.0f)
+                musicVolumeMenuEntry.level = 1.0f;
 			PendokuGame.prefs.musicVolume = musicVolumeMenuEntry.level;
 			PendokuGame.MusicVolume = musicVolumeMenuEntry.level;
 			PendokuGame.setVolume();

@@ -324,7 +324,7 @@ namespace Pendoku
                 BackgroundScreen.BG = BackgroundScreen.BGType.Fall;
             }
             BackgroundScreen.SetBackground(BackgroundScreen.BG);
-            backgroundMenuEntry.Text = "Background: " + BackgroundScreen.BG.ToString();
+            backgroundMenuEntry.Text = "Theme: " + BackgroundScreen.BG.ToString();
             // Stored as an int in prefs, so it is written out when SaveSettings runs on leaving
             // the menu.
             PendokuGame.prefs.Background = (int)BackgroundScreen.BG;
@@ -339,7 +339,7 @@ namespace Pendoku
                 BackgroundScreen.BG = BackgroundScreen.BGType.Wolf;
             }
             BackgroundScreen.SetBackground(BackgroundScreen.BG);
-            backgroundMenuEntry.Text = "Background: " + BackgroundScreen.BG.ToString();
+            backgroundMenuEntry.Text = "Theme: " + BackgroundScreen.BG.ToString();
             PendokuGame.prefs.Background = (int)BackgroundScreen.BG;
         }
         private void BackgroundMenuEntryRighted(object sender, EventArgs e)
@@ -351,14 +351,14 @@ namespace Pendoku
                 BackgroundScreen.BG = BackgroundScreen.BGType.Fall;
             }
             BackgroundScreen.SetBackground(BackgroundScreen.BG);
-            backgroundMenuEntry.Text = "Background: " + BackgroundScreen.BG.ToString();
+            backgroundMenuEntry.Text = "Theme: " + BackgroundScreen.BG.ToString();
             PendokuGame.prefs.Background = (int)BackgroundScreen.BG;
         }
 
         void musicVolumeMenuEntryLefted(object sender, EventArgs e)
         {
-            // Volume steps by 0.1 and is clamped to the range 0 to 2. The clamp also absorbs float
-            // drift, for example ten steps down from 1.0 may land just below zero.
+            // Volume steps by 0.1 and is clamped to the media player's range, 0 to 1. The clamp
+            // also absorbs float drift, for example ten steps down from 1.0 may land just below zero.
             musicVolumeMenuEntry.level -= .1f;
             if (musicVolumeMenuEntry.level < 0.0f)
             {
@@ -369,9 +369,9 @@ namespace Pendoku
         void musicVolumeMenuEntryRighted(object sender, EventArgs e)
         {
             musicVolumeMenuEntry.level += .1f;
-            if (musicVolumeMenuEntry.level > 2.0f)
+            if (musicVolumeMenuEntry.level > 1.0f)
             {
-                musicVolumeMenuEntry.level = 2.0f;
+                musicVolumeMenuEntry.level = 1.0f;
             }
             MediaPlayer.Volume = musicVolumeMenuEntry.level;
         }

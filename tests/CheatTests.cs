@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -53,7 +55,12 @@ namespace Pendoku.Tests
                 Assert.False(PendokuGame.prefs.anythingUnlocked);
             }
 
-            Type(options, "frobnicate");
+            // The keyboard answers on a thread of its own; the menu changes on the game's.
+            Console.SetIn(new StringReader("frobnicate\n"));
+            IAsyncResult typed = Guide.BeginShowKeyboardInput(PlayerIndex.One, "", "", "", null, null);
+            Assert.True(Task.Run(() => options.doneWithInput(typed)).Wait(5000));
+            Assert.Contains("Enter Cheat", GameHarness.Texts(options));
+            Assert.DoesNotContain(game.ScreenManager.GetScreens(), x => x is MessageBoxScreen);
             Assert.Equal(new[] { "Frobnicate Unlocked!" }, Message());
             Assert.True(PendokuGame.prefs.FrobnicateUnlocked);
             Assert.Contains("Cheats", GameHarness.Texts(game.WaitFor<OptionsMenuScreen>()));

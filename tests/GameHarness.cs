@@ -95,11 +95,16 @@ namespace Pendoku.Tests
             return WaitFor<MainMenuScreen>();
         }
 
-        internal static string[] Texts(MenuScreen menu)
+        internal static MenuEntry[] Entries(MenuScreen menu)
         {
             return ((System.Collections.Generic.IList<MenuEntry>)typeof(MenuScreen)
                 .GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(menu)).Select(e => e.Text).ToArray();
+                .GetValue(menu)).ToArray();
+        }
+
+        internal static string[] Texts(MenuScreen menu)
+        {
+            return Entries(menu).Select(e => e.Text).ToArray();
         }
 
         internal static string[] Lines(MessageBoxScreen box)

@@ -58,10 +58,10 @@ namespace Pendoku.Tests
             options.selectedEntry = 3;
             for (int i = 0; i < 25; i++)
                 game.Press(Buttons.DPadRight);
-            Assert.Equal(2f, PendokuGame.prefs.musicVolume);
+            Assert.Equal(1f, PendokuGame.prefs.musicVolume);
             for (int i = 0; i < 3; i++)
                 game.Press(Buttons.DPadLeft);
-            Assert.Equal(1.7f, PendokuGame.prefs.musicVolume, 3);
+            Assert.Equal(0.7f, PendokuGame.prefs.musicVolume, 3);
             options.selectedEntry = 4;
             for (int i = 0; i < 25; i++)
                 game.Press(Buttons.DPadLeft);

@@ -59,6 +59,9 @@ namespace Pendoku.Tests
             pause.selectedEntry = 5;
             game.Press(Buttons.DPadLeft);
             Assert.Equal(0.4f, MediaPlayer.Volume, 3);
+            for (int i = 0; i < 8; i++)
+                game.Press(Buttons.DPadRight);
+            Assert.Equal(1f, ((VolumeMenuEntry)GameHarness.Entries(pause)[5]).level, 3);   // the media player's full volume
             float sfx = PendokuGame.SfxVolume;
             pause.selectedEntry = 6;
             game.Press(Buttons.DPadRight);
