@@ -95,18 +95,19 @@ namespace Pendoku
         {
             if (deviceExists())
             {
-                StorageContainer container = StorageDevice.OpenContainer("Pendoku Preferences");
-                string filename = Path.Combine(container.Path, "player.dat");
-                PrefFile pref = new PrefFile();
-                pref = prefs;
-                // FileMode.Create truncates an existing player.dat, so a failed Serialize leaves a
-                // partial file rather than the old one.
-                FileStream f = File.Open(filename, FileMode.Create);
-
-                XmlSerializer xml = new XmlSerializer(typeof(PrefFile));
-                xml.Serialize(f, pref);
-                f.Close();
-                container.Dispose();
+                using (StorageContainer container = StorageDevice.OpenContainer("Pendoku Preferences"))
+                {
+                    string filename = Path.Combine(container.Path, "player.dat");
+                    PrefFile pref = new PrefFile();
+                    pref = prefs;
+                    // FileMode.Create truncates an existing player.dat, so a failed Serialize
+                    // leaves a partial file rather than the old one.
+                    using (FileStream f = File.Open(filename, FileMode.Create))
+                    {
+                        XmlSerializer xml = new XmlSerializer(typeof(PrefFile));
+                        xml.Serialize(f, pref);
+                    }
+                }
                 return true;
             }
             else
@@ -197,7 +198,8 @@ namespace Pendoku
 
         protected override void LoadContent()
         {
-            songIndex = 0;
+            // Update advances the index before each song, so the first one played is BGM1.
+            songIndex = -1;
             BGM = new Song[] { Content.Load<Song>("BGM1"), Content.Load<Song>("BGM2"), Content.Load<Song>("BGM3"), Content.Load<Song>("BGM4") };
             MediaPlayer.IsRepeating = false;
 
@@ -437,21 +439,21 @@ namespace Pendoku
                 using (StorageContainer container = StorageDevice.OpenContainer("Pendoku Preferences"))
                 {
                     string filename = Path.Combine(container.Path, "player.dat");
-                    FileStream f = File.Open(filename, FileMode.Create);
-
-                    XmlSerializer xml = new XmlSerializer(typeof(PrefFile));
-                    xml.Serialize(f, prefs);
-                    f.Close();
+                    using (FileStream f = File.Open(filename, FileMode.Create))
+                    {
+                        XmlSerializer xml = new XmlSerializer(typeof(PrefFile));
+                        xml.Serialize(f, prefs);
+                    }
                 }
 
                 using (StorageContainer container = StorageDevice.OpenContainer("Pendoku High Scores"))
                 {
                     string filename = Path.Combine(container.Path, "scores.dat");
-                    FileStream f = File.Open(filename, FileMode.Create);
-
-                    XmlSerializer xml = new XmlSerializer(typeof(HighScoreFile));
-                    xml.Serialize(f, scores);
-                    f.Close();
+                    using (FileStream f = File.Open(filename, FileMode.Create))
+                    {
+                        XmlSerializer xml = new XmlSerializer(typeof(HighScoreFile));
+                        xml.Serialize(f, scores);
+                    }
                 }
             }
             else
