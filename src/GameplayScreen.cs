@@ -81,6 +81,7 @@ namespace Pendoku
         /// a really low score is a high score
         /// </summary>
         public int timerMS = 0;
+        double timerFractionMS = 0; //the part of a millisecond that timerMS has yet to count
         public int timerS = 0; //declare timer variable
         public int timerM;
         public int timerH;
@@ -337,7 +338,7 @@ namespace Pendoku
         }
         void swapPieces()
         {
-            int c = rng.Next(1, 5);
+            int c = rng.Next(1, 6);
             switch (c)
             {
                 case 1:
@@ -722,8 +723,14 @@ namespace Pendoku
             // true and is passed to the high score screen.
             usedHighlight |= PendokuGame.prefs.HighlightErrors;
             // The timer only advances while the game is neither paused nor finished. The win
-            // screen sees the frozen time.
-            if (!isPaused && !gameIsOver) timerMS += gameTime.ElapsedGameTime.Milliseconds;
+            // screen sees the frozen time. A frame is not a whole number of milliseconds (about
+            // 16.67), so the fraction is carried to the next frame rather than dropped.
+            if (!isPaused && !gameIsOver)
+            {
+                timerFractionMS += gameTime.ElapsedGameTime.TotalMilliseconds;
+                timerMS += (int)timerFractionMS;
+                timerFractionMS -= (int)timerFractionMS;
+            }
 
             // The split fields feed MakeYouWonScreen, and timerMS feeds the high score screen.
             timerS = timerMS / 1000; //convert milliseconds to seconds
