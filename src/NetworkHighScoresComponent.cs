@@ -125,10 +125,10 @@ namespace Pendoku
             // Search for sessions.
             try
             {
-                // Searches system-link sessions for up to 4 local gamers; the collection is
-                // disposed when the search block ends.
+                // Searches player-match sessions, the kind CreateSession makes, for up to 4 local
+                // gamers; the collection is disposed when the search block ends.
                 using (AvailableNetworkSessionCollection availableSessions =
-                    NetworkSession.Find(NetworkSessionType.SystemLink, 4, null))
+                    NetworkSession.Find(NetworkSessionType.PlayerMatch, 4, null))
                 {
                     if (availableSessions.Count == 0)
                     {

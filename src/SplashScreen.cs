@@ -45,10 +45,10 @@ namespace Pendoku
                 if (Buttons.Start == ButtonState.Pressed || input.CurrentGamePadStates[i].Buttons.A == ButtonState.Pressed)
                 {
                     PendokuGame.player = (PlayerIndex)i;
-                        // Nothing here stops this running again while the button is held, so each
-                        // frame can call LoadSettings and add menus until the splash screen
-                        // leaves.
+                        // The first pad found leaves the splash; the menu added then takes the
+                        // focus, so settings load and menus are added once.
                         onExitSplash();
+                        break;
                 }
             }
         }

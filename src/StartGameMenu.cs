@@ -232,7 +232,7 @@ namespace Pendoku
                 // highlight bar behind the selected entry
                 Rectangle full = new Rectangle((int)(position.X - origin.X * 1.5f), (int)(position.Y - origin.Y), (int)(origin.X * 3), (int)(origin.Y * 2));
                 spriteBatch.Draw(ScreenManager.Blah, full, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
-                color = Color.Lerp(Color.White, BackgroundScreen.BGColor[(int)BackgroundScreen.BG], pulsate / 2);
+                color = new Color(Color.Lerp(Color.White, BackgroundScreen.BGColor[(int)BackgroundScreen.BG], pulsate / 2), screen.TransitionAlpha);
                 scale = 1.25f;
             }
 
