@@ -376,8 +376,8 @@ namespace Pendoku
         //gets the data entered by the user  
         public void doneWithInput(IAsyncResult ar)
         {
-            // EndShowKeyboardInput returns null when the input is cancelled, and null is never
-            // checked.
+            // EndShowKeyboardInput returns null when the input is cancelled, and Update skips
+            // null.
             mCheat = Guide.EndShowKeyboardInput(ar);
         }
 

@@ -358,7 +358,8 @@ namespace Pendoku
         void musicVolumeMenuEntryLefted(object sender, EventArgs e)
         {
             // Volume steps by 0.1 and is clamped to the media player's range, 0 to 1. The clamp
-            // also absorbs float drift, for example ten steps down from 1.0 may land just below zero.
+            // also absorbs float drift, for example ten steps down from 1.0 may land just below
+            // zero.
             musicVolumeMenuEntry.level -= .1f;
             if (musicVolumeMenuEntry.level < 0.0f)
             {
