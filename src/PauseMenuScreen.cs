@@ -49,34 +49,34 @@ namespace Pendoku
         /// </summary>
         private void MakeMenu()
         {
-            int zindex = 0;
+            int index = 0;
             MenuEntries.Clear();
 
             // Resume goes through OnCancel, which saves settings and clears the pause flag before
             // closing.
-            MenuEntry none = new MenuEntry("Resume Game", zindex++);
-            none.Selected += OnCancel;
-            MenuEntries.Add(none);
+            MenuEntry resumeEntry = new MenuEntry("Resume Game", index++);
+            resumeEntry.Selected += OnCancel;
+            MenuEntries.Add(resumeEntry);
 
 
-            MenuEntry theResetEntry = new MenuEntry("Restart This Game", zindex++);
-            theResetEntry.Selected += restartGameMenuEntrySelected;
-            MenuEntries.Add(theResetEntry);
+            MenuEntry restartEntry = new MenuEntry("Restart This Game", index++);
+            restartEntry.Selected += restartGameMenuEntrySelected;
+            MenuEntries.Add(restartEntry);
 
 
-            instructionsMenuEntry = new MenuEntry("Instructions", zindex++);
+            instructionsMenuEntry = new MenuEntry("Instructions", index++);
             instructionsMenuEntry.Selected += instructionsMenuEntrySelected;
             MenuEntries.Add(instructionsMenuEntry);
 
 
 
 
-            highlightErrorsMenuEntry = new MenuEntry("", zindex++);
+            highlightErrorsMenuEntry = new MenuEntry("", index++);
             highlightErrorsMenuEntry.Selected += highlightErrorsMenuEntrySelected;
             highlightErrorsMenuEntry.Text = "Highlight Errors: " + (PendokuGame.prefs.HighlightErrors ? "On" : "Off");
             MenuEntries.Add(highlightErrorsMenuEntry);
 
-            backgroundMenuEntry = new LRMenuEntry("", zindex++);
+            backgroundMenuEntry = new LRMenuEntry("", index++);
             backgroundMenuEntry.Text = "Theme: " + BackgroundScreen.BG.ToString();
             backgroundMenuEntry.Selected += BackgroundMenuEntrySelected;
             backgroundMenuEntry.Lefted += new EventHandler<EventArgs>(BackgroundMenuEntryLefted);
@@ -84,12 +84,12 @@ namespace Pendoku
             MenuEntries.Add(backgroundMenuEntry);
 
 
-            musicVolumeMenuEntry = new VolumeMenuEntry("Music Volume", zindex++, MediaPlayer.Volume);
+            musicVolumeMenuEntry = new VolumeMenuEntry("Music Volume", index++, MediaPlayer.Volume);
             musicVolumeMenuEntry.Lefted += new EventHandler<EventArgs>(musicVolumeMenuEntryLefted);
             musicVolumeMenuEntry.Righted += new EventHandler<EventArgs>(musicVolumeMenuEntryRighted);
             MenuEntries.Add(musicVolumeMenuEntry);
 
-            sfxVolumeMenuEntry = new VolumeMenuEntry("SFX Volume", zindex++, PendokuGame.SfxVolume);
+            sfxVolumeMenuEntry = new VolumeMenuEntry("SFX Volume", index++, PendokuGame.SfxVolume);
             sfxVolumeMenuEntry.Lefted += new EventHandler<EventArgs>(sfxVolumeMenuEntryLefted);
             sfxVolumeMenuEntry.Righted += new EventHandler<EventArgs>(sfxVolumeMenuEntryRighted);
             MenuEntries.Add(sfxVolumeMenuEntry);
@@ -99,21 +99,21 @@ namespace Pendoku
             // confirmation.
             if (PendokuGame.deviceExists())
             {
-                MenuEntry theSaveBananaEntry = new MenuEntry("Save And Exit", zindex++);
-                theSaveBananaEntry.Selected += onSave;
-                MenuEntries.Add(theSaveBananaEntry);
+                MenuEntry saveAndExitEntry = new MenuEntry("Save And Exit", index++);
+                saveAndExitEntry.Selected += onSave;
+                MenuEntries.Add(saveAndExitEntry);
             }
             else
             {
-                MenuEntry theQuitBananaEntry = new MenuEntry("Exit Game", zindex++);
-                theQuitBananaEntry.Selected += QuitGameMenuEntrySelected;
-                MenuEntries.Add(theQuitBananaEntry);
+                MenuEntry exitGameEntry = new MenuEntry("Exit Game", index++);
+                exitGameEntry.Selected += QuitGameMenuEntrySelected;
+                MenuEntries.Add(exitGameEntry);
             }
         }
         public void restartGameMenuEntrySelected(object sender, EventArgs e)
         {
             // When the user selects "reset", we ask them to confirm
-            MessageBoxScreen confirmQuitMessageBox = new MessageBoxScreen
+            MessageBoxScreen confirmRestartMessageBox = new MessageBoxScreen
                 (new string[] {
                     "Are you sure you want", 
                     "to restart this game?", 
@@ -122,9 +122,9 @@ namespace Pendoku
                     PendokuGame.BButton + 
                     ": No"});
             // The game is shuffled only if the player accepts; declining leaves it as it was.
-            confirmQuitMessageBox.Accepted += resetTheGame;
+            confirmRestartMessageBox.Accepted += resetTheGame;
 
-            ScreenManager.AddScreen(confirmQuitMessageBox);
+            ScreenManager.AddScreen(confirmRestartMessageBox);
         }
         public void resetTheGame(object sender, EventArgs e)
         {
@@ -137,7 +137,7 @@ namespace Pendoku
         public void instructionsMenuEntrySelected(object sender, EventArgs e)
         {
             // When the user selects "show instructions", we'll show them the instructions
-            MessageBoxScreen confirmQuitMessageBox = new MessageBoxScreen
+            MessageBoxScreen instructionsMessageBox = new MessageBoxScreen
                 (new string[] {
                     "   ", 
                     "INSTRUCTIONS:", 
@@ -155,7 +155,7 @@ namespace Pendoku
                     "row, column, and 3x3 grid square.",
                     "   "});
 
-            ScreenManager.AddScreen(confirmQuitMessageBox);
+            ScreenManager.AddScreen(instructionsMessageBox);
         }
 
         /// <summary>
@@ -248,11 +248,11 @@ namespace Pendoku
                 // The save happens before the confirmation box. Cancelling the later quit prompt
                 // keeps the player in a game that is already saved.
                 mGame.SaveGame();
-                MessageBoxScreen buyMessageBox = new MessageBoxScreen(new string[] { "Game saved!" });
-                buyMessageBox.Cancelled += new EventHandler<EventArgs>(QuitGameMenuEntrySelected);
-                buyMessageBox.Accepted += new EventHandler<EventArgs>(QuitGameMenuEntrySelected);
+                MessageBoxScreen savedMessageBox = new MessageBoxScreen(new string[] { "Game saved!" });
+                savedMessageBox.Cancelled += new EventHandler<EventArgs>(QuitGameMenuEntrySelected);
+                savedMessageBox.Accepted += new EventHandler<EventArgs>(QuitGameMenuEntrySelected);
 
-                ScreenManager.AddScreen(buyMessageBox);
+                ScreenManager.AddScreen(savedMessageBox);
             }
         }
 
@@ -317,9 +317,9 @@ namespace Pendoku
         {
             //next background
             BackgroundScreen.BG = BackgroundScreen.BG + 1;
-            // Theme values run from 0 to 6. Going past 6 wraps to Fall, and going below 0 wraps to
-            // Wolf in the left handler, so adding a theme means updating these bounds.
-            if ((int)BackgroundScreen.BG > 6)
+            // Going past Wolf, the last theme, wraps to Fall, and going below Fall wraps to Wolf
+            // in the left handler.
+            if (BackgroundScreen.BG > BackgroundScreen.BGType.Wolf)
             {
                 BackgroundScreen.BG = BackgroundScreen.BGType.Fall;
             }
@@ -334,7 +334,7 @@ namespace Pendoku
         {
             //previous background
             BackgroundScreen.BG = BackgroundScreen.BG - 1;
-            if ((int)BackgroundScreen.BG < 0)
+            if (BackgroundScreen.BG < BackgroundScreen.BGType.Fall)
             {
                 BackgroundScreen.BG = BackgroundScreen.BGType.Wolf;
             }
@@ -346,7 +346,7 @@ namespace Pendoku
         {
             //next background
             BackgroundScreen.BG = BackgroundScreen.BG + 1;
-            if ((int)BackgroundScreen.BG > 6)
+            if (BackgroundScreen.BG > BackgroundScreen.BGType.Wolf)
             {
                 BackgroundScreen.BG = BackgroundScreen.BGType.Fall;
             }
