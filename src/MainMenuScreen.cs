@@ -25,12 +25,12 @@ namespace Pendoku
         }
 
         /// <summary>
-        /// When hangonatic is true, the menu holds only a Loading placeholder until something calls
-        /// MakeMainMenu, such as Update once needsUpdated is set.
+        /// When waitForSettings is true, the menu holds only a Loading placeholder until something
+        /// calls MakeMainMenu, such as Update once needsUpdated is set.
         /// </summary>
-        public MainMenuScreen(bool hangonatic) : base("PENDOKU")
+        public MainMenuScreen(bool waitForSettings) : base("PENDOKU")
         {
-            if (!hangonatic)
+            if (!waitForSettings)
             {
                 MakeMainMenu();
             }
@@ -92,10 +92,10 @@ namespace Pendoku
             credits.Selected += creditsMenuEntrySelected;
             MenuEntries.Add(credits);
 
-            MenuEntry exitlolgame = new MenuEntry("Exit", index++);
+            MenuEntry exitEntry = new MenuEntry("Exit", index++);
             // Exit goes through OnCancel and shows the same confirmation as cancelling the menu.
-            exitlolgame.Selected += OnCancel;
-            MenuEntries.Add(exitlolgame);
+            exitEntry.Selected += OnCancel;
+            MenuEntries.Add(exitEntry);
 
             // Every signed-in gamer's presence is reset to AtMenu on each rebuild.
             foreach (SignedInGamer gamer in Gamer.SignedInGamers)
@@ -249,7 +249,7 @@ namespace Pendoku
 
         public void creditsMenuEntrySelected(Object sender, EventArgs e)
         {
-            MessageBoxScreen instructionsBoxScreen = new MessageBoxScreen(
+            MessageBoxScreen creditsBoxScreen = new MessageBoxScreen(
                 "   ",
                 "CREDITS",
                 "   ",
@@ -261,9 +261,9 @@ namespace Pendoku
                 );
             // Accepting and cancelling both lead to the second credits page, so either button
             // advances.
-            instructionsBoxScreen.Accepted += showCreditsTwo;
-            instructionsBoxScreen.Cancelled += showCreditsTwo;
-            ScreenManager.AddScreen(instructionsBoxScreen);
+            creditsBoxScreen.Accepted += showCreditsTwo;
+            creditsBoxScreen.Cancelled += showCreditsTwo;
+            ScreenManager.AddScreen(creditsBoxScreen);
         }
 
         public void showCreditsTwo(Object sender, EventArgs e)
