@@ -248,7 +248,7 @@ namespace Pendoku
             //generates a random number of symmetries:
             int shuffleTimes = rng.Next(100);
             //generates that many symmetries of the entire puzzle grid:
-            for (int AA = 0; AA < shuffleTimes; AA++)
+            for (int i = 0; i < shuffleTimes; i++)
             {
                 shuffleGrid(ref sGrid);
             }
@@ -361,7 +361,7 @@ namespace Pendoku
 
         static void Swap(int x, int y)
         {
-            Pentomino temp = new Pentomino();
+            Pentomino temp;
             for (int i = 0; i < 3; i++)
             {
                 temp = mPents[y];
@@ -481,7 +481,7 @@ namespace Pendoku
 
             // The puzzle is shuffled between 1 and 99 times.
             int reps = rng.Next(1, 100);
-            for (int X = 0; X < reps; X++)
+            for (int i = 0; i < reps; i++)
             {
                 shufflePuzzle();
             }
@@ -593,26 +593,25 @@ namespace Pendoku
             if (input.PauseGame || PendokuGame.ControllerUnplugged)
             {
                 isPaused = true;
-                new PauseMenuScreen(this);
                 ScreenManager.AddScreen(new PauseMenuScreen(this));
             }
             else
             {
                 PlayerIndex player = PendokuGame.player;
                 var gamepadState = input.CurrentGamePadStates[(int)player];
-                Vector2 rightThumbstickDirection;
+                Vector2 thumbstickDirection;
                 var thumbsticks = gamepadState.ThumbSticks;
-                rightThumbstickDirection = thumbsticks.Left;
+                thumbstickDirection = thumbsticks.Left;
                 // Multiplying the axis by its absolute value keeps the sign but squares the
                 // magnitude, giving finer control near the stick centre. Y is subtracted because
                 // stick-up is positive while screen Y grows downward.
-                movement.X += 3 * (rightThumbstickDirection.X * Math.Abs(rightThumbstickDirection.X));
-                movement.Y -= 3 * (rightThumbstickDirection.Y * Math.Abs(rightThumbstickDirection.Y));
-                rightThumbstickDirection = gamepadState.ThumbSticks.Right;
-                if (rightThumbstickDirection != Vector2.Zero)
+                movement.X += 3 * (thumbstickDirection.X * Math.Abs(thumbstickDirection.X));
+                movement.Y -= 3 * (thumbstickDirection.Y * Math.Abs(thumbstickDirection.Y));
+                thumbstickDirection = gamepadState.ThumbSticks.Right;
+                if (thumbstickDirection != Vector2.Zero)
                 {
-                    movement.X += 3 * (rightThumbstickDirection.X * Math.Abs(rightThumbstickDirection.X));
-                    movement.Y -= 3 * (rightThumbstickDirection.Y * Math.Abs(rightThumbstickDirection.Y));
+                    movement.X += 3 * (thumbstickDirection.X * Math.Abs(thumbstickDirection.X));
+                    movement.Y -= 3 * (thumbstickDirection.Y * Math.Abs(thumbstickDirection.Y));
                 }
 
                 if (gamepadState.DPad.Down == ButtonState.Pressed)
@@ -924,9 +923,9 @@ namespace Pendoku
 
                             // The piece that was in slot j takes the grabbed piece's old slot i.
                             // Swapping keeps all 16 pieces in the array exactly once.
-                            Pentomino atemp = mPents[j];
+                            Pentomino temp = mPents[j];
                             mPents[j] = mPents[i];
-                            mPents[i] = atemp;
+                            mPents[i] = temp;
                             mPents[j].clearOut();
 
                             whichPieceAmIHolding = j;
@@ -991,18 +990,18 @@ namespace Pendoku
 
             if (PendokuGame.prefs.PuzzleMode)
             {
-                Rectangle srcRect2 = new Rectangle(40 * 1, 0, 40, 40);
+                Rectangle srcRect = new Rectangle(40 * 1, 0, 40, 40);
                 Rectangle destRect = new Rectangle(40 * 4 + GridLeft, 40 * 4 + GridTop, 40, 40);
-                spriteBatch.Draw(Tiles, destRect, srcRect2, white);
+                spriteBatch.Draw(Tiles, destRect, srcRect, white);
             }
-            SpriteFont TutorialText = this.ScreenManager.Font;
+            SpriteFont font = this.ScreenManager.Font;
             if (!PendokuGame.prefs.PuzzleMode)
             {
                 // The digit strip has 40 px frames, and digit d sits at x = 40 * (d - 1). For
                 // example, 9 is read from x = 320. The centre cell [4, 4] is drawn from sGrid.
                 Rectangle srcRect = new Rectangle(40 * (sGrid[4, 4] - 1), 0, 40, 40);
-                Rectangle destRect2 = new Rectangle(40 * 4 + GridLeft, 40 * 4 + GridTop, 40, 40);
-                spriteBatch.Draw(Digits, destRect2, srcRect, white);
+                Rectangle destRect = new Rectangle(40 * 4 + GridLeft, 40 * 4 + GridTop, 40, 40);
+                spriteBatch.Draw(Digits, destRect, srcRect, white);
                 
                 if (PendokuGame.prefs.DebugMode)
                 {
@@ -1010,11 +1009,11 @@ namespace Pendoku
                     {
                         for (int j = 0; j < 9; j++)
                         {
-                            int FuzzyColor = sGrid[j, i];
+                            int shade = sGrid[j, i];
                             // Any non-zero cell is drawn white. A zero cell is drawn blue.
-                            if (FuzzyColor > 0) FuzzyColor = 255;
-                            spriteBatch.DrawString(TutorialText, sGrid[j, i].ToString(), new Vector2(i * 40
-                                + GridLeft, j * 40 + GridTop), new Color((float)FuzzyColor, (float)FuzzyColor, 255, 255), 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+                            if (shade > 0) shade = 255;
+                            spriteBatch.DrawString(font, sGrid[j, i].ToString(), new Vector2(i * 40
+                                + GridLeft, j * 40 + GridTop), new Color((float)shade, (float)shade, 255, 255), 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
                         }
                     }
                     for (int i = 0; i < 9; i++)
@@ -1055,11 +1054,11 @@ namespace Pendoku
                 spriteBatch.Draw(handOpenCursor, playerPosition, new Rectangle(0, 0, handOpenCursor.Width, handOpenCursor.Height), Color.White, 0, Vector2.Zero, PendokuGame.Scale, SpriteEffects.None, 0);
             else
                 spriteBatch.Draw(handCursor, playerPosition, new Rectangle(0, 0, handCursor.Width, handCursor.Height), Color.White, 0, Vector2.Zero, PendokuGame.Scale, SpriteEffects.None, 0);
-            Vector2 center = TutorialText.MeasureString(timeString) / 2;
+            Vector2 center = font.MeasureString(timeString) / 2;
             Vector2 timePosition = new Vector2(TitleSafe.Right - center.X, TitleSafe.Bottom - center.Y);
             Color WhiteAlpha = new Color(Color.White, TransitionAlpha);
-            spriteBatch.DrawString(TutorialText, timeString, timePosition, Color.Black, 0, center, .95f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(TutorialText, timeString, timePosition, WhiteAlpha, 0, center, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, timeString, timePosition, Color.Black, 0, center, .95f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, timeString, timePosition, WhiteAlpha, 0, center, 1, SpriteEffects.None, 0);
 
             spriteBatch.End();
 
@@ -1107,7 +1106,7 @@ namespace Pendoku
             // Puzzle mode only asks that no cell holds 0. The duplicate checks and error flags are
             // skipped.
             if (PendokuGame.prefs.PuzzleMode) return ValidatePuzzle();
-            bool fuctFlag = true;
+            bool gridOk = true;
 
             //this one clears the error flags.
             clearFlags();
@@ -1116,22 +1115,22 @@ namespace Pendoku
             {
                 // &= on bool evaluates every check, with no short-circuit. This way every row,
                 // column and box marks its error flags even after one has already failed.
-                fuctFlag &= checkRow(i);
+                gridOk &= checkRow(i);
             }
 
             //check each column:
             for (int i = 0; i < 9; i++)
             {
-                fuctFlag &= checkCol(i);
+                gridOk &= checkCol(i);
             }
 
             //check each of the 9 boxes:
             for (int i = 0; i < 9; i++)
             {
-                fuctFlag &= checkBox(i);
+                gridOk &= checkBox(i);
 
             }
-            return fuctFlag;
+            return gridOk;
         }
 
         /// <summary>
@@ -1412,14 +1411,13 @@ namespace Pendoku
         protected Rectangle GetTitleSafeArea(float percent)
         {
             // The margin is 5% on each side of a 1280×720 screen. The rectangle starts at x = 64,
-            // y = 36 and is 1152 by 648 px. Horizontal values come from 1280 and vertical values
-            // from 720, which is why the constructor arguments appear crossed.
-            int x = (int)(720 * .05); //These come from the XNA Title Safe Area Sample
-            int y = (int)(1280 * .05);
-            int width = (int)(720 * .90);
-            int height = (int)(1280 * .90);
+            // y = 36 and is 1152 by 648 px.
+            int y = (int)(720 * .05); //These come from the XNA Title Safe Area Sample
+            int x = (int)(1280 * .05);
+            int height = (int)(720 * .90);
+            int width = (int)(1280 * .90);
             
-            Rectangle outRect = new Rectangle(y, x, height, width);
+            Rectangle outRect = new Rectangle(x, y, width, height);
             return outRect;
         }
 
