@@ -215,9 +215,9 @@ namespace Pendoku
                 Vector2 axis = new Vector2((screenX + (int)(1.5 * PendokuGame.BlockSize)), (screenY + (int)(1.5 * PendokuGame.BlockSize))) - GameplayScreen.playerPosition;
                 Matrix mtx = Matrix.CreateRotationZ(Math.Sign(rotAngle) * (float)(Math.PI / 2));
                 axis = Vector2.Transform(axis, mtx);
-                Vector2 canPlace = axis + GameplayScreen.playerPosition;
-                screenX = (int)canPlace.X - (int)(1.5 * PendokuGame.BlockSize);
-                screenY = (int)canPlace.Y - (int)(1.5 * PendokuGame.BlockSize);
+                Vector2 newCenter = axis + GameplayScreen.playerPosition;
+                screenX = (int)newCenter.X - (int)(1.5 * PendokuGame.BlockSize);
+                screenY = (int)newCenter.Y - (int)(1.5 * PendokuGame.BlockSize);
                 screenPos = new Vector2(screenX, screenY);
 
                 // While a piece is held, the stored holding offset must follow the new corner.
@@ -515,8 +515,7 @@ namespace Pendoku
                 {
                     if (contents[i, j] > 0)
                     {
-                        int c = mTex;
-                        Rectangle sourceRect = new Rectangle(40 * c, 0, 40, 40);
+                        Rectangle sourceRect = new Rectangle(40 * mTex, 0, 40, 40);
                         Rectangle destRect = new Rectangle(screenX + 40 * j,
                             screenY + 40 * i, 40, 40);
 
@@ -524,11 +523,10 @@ namespace Pendoku
 
                         if (!PendokuGame.prefs.PuzzleMode)
                         {
-                            int f = contents[i, j];
                             // Digit sprites are 40 px wide in a single strip, with digit d at
                             // column d-1, so a value of 0 would never be drawn as it is skipped by
                             // the > 0 test.
-                            sourceRect = new Rectangle(40 * (f - 1), 0, 40, 40);
+                            sourceRect = new Rectangle(40 * (contents[i, j] - 1), 0, 40, 40);
                             destRect = new Rectangle(screenX + 40 * j,
                                 screenY + 40 * i, 40, 40);
 
@@ -588,8 +586,7 @@ namespace Pendoku
                 {
                     if (contents[j,i] > 0)
                     {
-                        int c = mTex;
-                        Rectangle sourceRect = new Rectangle(40 * c, 0, 40, 40);
+                        Rectangle sourceRect = new Rectangle(40 * mTex, 0, 40, 40);
                         Rectangle destRect = new Rectangle(screenX + 40 * i,
                             screenY + 40 * j, 40, 40);
 
@@ -605,8 +602,7 @@ namespace Pendoku
 
                         if (!PendokuGame.prefs.PuzzleMode)
                         {
-                            int f = contents[j, i];
-                            sourceRect = new Rectangle(40 * (f - 1), 0, 40, 40);
+                            sourceRect = new Rectangle(40 * (contents[j, i] - 1), 0, 40, 40);
                             destRect = new Rectangle(screenX + 40 * i,
                                 screenY + 40 * j, 40, 40);
 
@@ -626,8 +622,7 @@ namespace Pendoku
                 {
                     if (contents[j,i] > 0)
                     {
-                        int c = mTex;
-                        Rectangle sourceRect = new Rectangle(40*c,0,40,40);
+                        Rectangle sourceRect = new Rectangle(40*mTex,0,40,40);
                         Rectangle destRect = new Rectangle(screenX+40*i,
                             screenY+40*j,40,40);
                         
@@ -641,8 +636,7 @@ namespace Pendoku
 
                         if (!PendokuGame.prefs.PuzzleMode)
                         {
-                            int f = contents[j, i];
-                            sourceRect = new Rectangle(40 * (f - 1), 0, 40, 40);
+                            sourceRect = new Rectangle(40 * (contents[j, i] - 1), 0, 40, 40);
                             destRect = new Rectangle(screenX + 40 * i,
                                 screenY + 40 * j, 40, 40);
 
@@ -664,8 +658,7 @@ namespace Pendoku
                 {
                     if (contents[j,i] > 0)
                     {
-                        int c = mTex;
-                        Rectangle sourceRect = new Rectangle(40*c,0,40,40);
+                        Rectangle sourceRect = new Rectangle(40*mTex,0,40,40);
                         Rectangle destRect = new Rectangle(screenX+40*i,
                             screenY+40*j,40,40);
 
@@ -679,8 +672,7 @@ namespace Pendoku
 
                         if (!PendokuGame.prefs.PuzzleMode)
                         {
-                            int f = contents[j, i];
-                            sourceRect = new Rectangle(40 * (f - 1), 0, 40, 40);
+                            sourceRect = new Rectangle(40 * (contents[j, i] - 1), 0, 40, 40);
                             destRect = new Rectangle(screenX + 40 * i,
                                 screenY + 40 * j, 40, 40);
 
