@@ -158,7 +158,7 @@ namespace Pendoku
                     (int)(origin.Y * 2)
                 );
                 // The box is submitted before the text, so the text lands over it.
-                spriteBatch.Draw(ScreenManager.Blah, box, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
+                spriteBatch.Draw(ScreenManager.SelectionBox, box, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
                 // Selected text blends between white and the background colour as pulsate swings.
                 color = Color.Lerp(Color.White, BackgroundScreen.BGColor[(int)BackgroundScreen.BG], pulsate / 2);
                 scale = 1.25f;
@@ -254,7 +254,7 @@ namespace Pendoku
                     (int)(origin.X * 3),
                     (int)(origin.Y * 2)
                 );
-                spriteBatch.Draw(ScreenManager.Blah, box, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
+                spriteBatch.Draw(ScreenManager.SelectionBox, box, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
             }
 
             spriteBatch.DrawString(font, text, position, cBlack, 0,

@@ -30,7 +30,7 @@ namespace Pendoku
 
         public static Texture2D Star;
 
-        public static Texture2D Blah;
+        public static Texture2D SelectionBox;
 
         public static Texture2D Blank;
 
@@ -101,7 +101,7 @@ namespace Pendoku
 
             Star = content.Load<Texture2D>("star");
 
-            Blah = content.Load<Texture2D>("blabla");
+            SelectionBox = content.Load<Texture2D>("blabla");
 
             Blank = content.Load<Texture2D>("blank");
 
@@ -127,8 +127,8 @@ namespace Pendoku
 
             // Ratio of the back buffer to the 1280x720 frame, computed once at load. A 1920x1080
             // back buffer gives 1.5 for both.
-            WidthRatio = (float)(pp.BackBufferWidth / 1280f);
-            HeightRatio = (float)(pp.BackBufferHeight / 720f);
+            WidthRatio = pp.BackBufferWidth / 1280f;
+            HeightRatio = pp.BackBufferHeight / 720f;
         }
 
 
@@ -293,17 +293,17 @@ namespace Pendoku
             // top and bottom.
             if (windowaspect <= desiredAspect)
             {
-                int resultHeight2 = (int)((pp.BackBufferWidth / desiredAspect) + 0.5f);
-                int barHeight2 = (pp.BackBufferHeight - resultHeight2) / 2;
-                rectangle = new Rectangle(0, barHeight2, pp.BackBufferWidth, resultHeight2);
+                int resultHeight = (int)((pp.BackBufferWidth / desiredAspect) + 0.5f);
+                int barHeight = (pp.BackBufferHeight - resultHeight) / 2;
+                rectangle = new Rectangle(0, barHeight, pp.BackBufferWidth, resultHeight);
             }
             else
             {
                 // For a wider window, the bars go at the sides. For 1920x800: 800 * 1.778 + 0.5
                 // gives a width of 1422, so each bar is (1920 - 1422) / 2 = 249 pixels.
-                int resultWidth2 = (int)((pp.BackBufferHeight * desiredAspect) + 0.5f);
-                int barWidth2 = (pp.BackBufferWidth - resultWidth2) / 2;
-                rectangle = new Rectangle(barWidth2, 0, resultWidth2, pp.BackBufferHeight);
+                int resultWidth = (int)((pp.BackBufferHeight * desiredAspect) + 0.5f);
+                int barWidth = (pp.BackBufferWidth - resultWidth) / 2;
+                rectangle = new Rectangle(barWidth, 0, resultWidth, pp.BackBufferHeight);
             }
             // Clears the back buffer so the letterbox or pillarbox bars come out black.
             GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1.0f, 0);
@@ -372,7 +372,7 @@ namespace Pendoku
 
             spriteBatch.Draw(blankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (int)alpha));
+                             new Color(0, 0, 0, alpha));
 
             spriteBatch.End();
         }

@@ -225,20 +225,20 @@ namespace Pendoku
 
             Vector2 origin = font.MeasureString(text) / 2;
 
-            Vector2 vect = new Vector2(.75f, .75f);
+            Vector2 offset = new Vector2(.75f, .75f);
 
             if (isSelected)
             {
                 // highlight bar behind the selected entry
-                Rectangle full = new Rectangle((int)(position.X - origin.X * 1.5f), (int)(position.Y - origin.Y), (int)(origin.X * 3), (int)(origin.Y * 2));
-                spriteBatch.Draw(ScreenManager.Blah, full, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
+                Rectangle box = new Rectangle((int)(position.X - origin.X * 1.5f), (int)(position.Y - origin.Y), (int)(origin.X * 3), (int)(origin.Y * 2));
+                spriteBatch.Draw(ScreenManager.SelectionBox, box, new Color(BackgroundScreen.BGColor[(int)BackgroundScreen.BG], 1f));
                 color = new Color(Color.Lerp(Color.White, BackgroundScreen.BGColor[(int)BackgroundScreen.BG], pulsate / 2), screen.TransitionAlpha);
                 scale = 1.25f;
             }
 
             // draw border
-            spriteBatch.DrawString(font, text, position, backColor, 0, origin - vect, scale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, text, position, backColor, 0, origin + vect, scale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, text, position, backColor, 0, origin - offset, scale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, text, position, backColor, 0, origin + offset, scale, SpriteEffects.None, 0);
             spriteBatch.DrawString(font, text, position, color, 0, origin, scale, SpriteEffects.None, 0);
 
              Vector2 start;
