@@ -81,10 +81,10 @@ namespace Pendoku
 
         }
 
-        public HighScoreScreen(int timerMS, bool HE, OptionsMenuScreen.Difficulty diff)
+        public HighScoreScreen(int timerMS, bool usedHighlight, OptionsMenuScreen.Difficulty diff)
             : base("HIGH SCORES")
         {
-            usedHighlight = HE;
+            this.usedHighlight = usedHighlight;
             mDiff = PendokuGame.prefs.Difficulty;
             myHSDiff = diff;
 
@@ -209,10 +209,10 @@ namespace Pendoku
                 {
 
                     string info = "No records yet!";
-                    Vector2 pos2 = new Vector2(640f, 250f);
-                    Vector2 posOrigin2 = font.MeasureString(info) / 2;
+                    Vector2 infoPos = new Vector2(640f, 250f);
+                    Vector2 infoOrigin = font.MeasureString(info) / 2;
 
-                    drawOutlined(spriteBatch, font, info, pos2, posOrigin2, 0.8f, Color.White);
+                    drawOutlined(spriteBatch, font, info, infoPos, infoOrigin, 0.8f, Color.White);
 
                 }
                 else
@@ -252,68 +252,68 @@ namespace Pendoku
                         Vector2 nextIconPos = pos;
                         nextIconPos.X -= 10;
 
-                        float scale = font.MeasureString("I").Y * .75f;
+                        float iconSize = font.MeasureString("I").Y * .75f;
 
                         
 
                         if (mList[i].HighlightErrors)
                         {
-                            nextIconPos.X -= scale;
-                            Rectangle hlRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
+                            nextIconPos.X -= iconSize;
+                            Rectangle hlRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
                             spriteBatch.Draw(Pendoku.ScreenManager.HighlightIcon, hlRect, new Color(Color.White, alpha));
 
                         }
                         if (mList[i].Frobnicated)
                         {
-                            nextIconPos.X -= scale;
-                            Rectangle frRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
+                            nextIconPos.X -= iconSize;
+                            Rectangle frRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
                             spriteBatch.Draw(Pendoku.ScreenManager.FrobIcon, frRect, new Color(Color.White, alpha));
                         }
                         if (mList[i].Heathered)
                         {
-                            nextIconPos.X -= scale;
-                            Rectangle heRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
+                            nextIconPos.X -= iconSize;
+                            Rectangle heRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
                             spriteBatch.Draw(Pendoku.ScreenManager.HeIcon, heRect, new Color(Color.White, alpha));
                         }
                         if (mList[i].Fuzzy)
                         {
-                            nextIconPos.X -= scale;
-                            Rectangle fuzRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
+                            nextIconPos.X -= iconSize;
+                            Rectangle fuzRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
                             spriteBatch.Draw(Pendoku.ScreenManager.FuzzyIcon, fuzRect, new Color(Color.White, alpha));
                         }
                         if (mList[i].Invised)
                         {
-                            nextIconPos.X -= scale;
-                            Rectangle invisRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
+                            nextIconPos.X -= iconSize;
+                            Rectangle invisRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
                             spriteBatch.Draw(Pendoku.ScreenManager.InvisIcon, invisRect, new Color(Color.White, alpha));
                         }
                         if (mList[i].Symboled)
                         {
-                            nextIconPos.X -= scale;
-                            Rectangle symRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
+                            nextIconPos.X -= iconSize;
+                            Rectangle symRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
                             spriteBatch.Draw(Pendoku.ScreenManager.SymIcon, symRect, new Color(Color.White, alpha));
                         }
                         if (mList[i].Puzzled)
                         {
-                            nextIconPos.X -= scale;
-                            Rectangle puzRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
+                            nextIconPos.X -= iconSize;
+                            Rectangle puzRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
                             spriteBatch.Draw(Pendoku.ScreenManager.PuzzleIcon, puzRect, new Color(Color.White,alpha));
                         }
 
-                        String tName = makeDisplayTime(mList[i].TimeInMS);
-                        Vector2 pos1 = new Vector2(960f, 230 + 30 * i);
+                        String timeText = makeDisplayTime(mList[i].TimeInMS);
+                        Vector2 timePos = new Vector2(960f, 230 + 30 * i);
                         // The origin is set to the string's width, so times are right-aligned at x
                         // = 960.
-                        Vector2 posOrigin1 = new Vector2(font.MeasureString(tName).X, 0);
-                        drawOutlined(spriteBatch, font, tName, pos1, posOrigin1, 0.8f, hsColor);
+                        Vector2 timeOrigin = new Vector2(font.MeasureString(timeText).X, 0);
+                        drawOutlined(spriteBatch, font, timeText, timePos, timeOrigin, 0.8f, hsColor);
                         if (you)
                         {
                             
                             // The star is placed at x = 960, just right of the right-aligned time.
-                            nextIconPos.X = pos1.X;
+                            nextIconPos.X = timePos.X;
 
-                            Rectangle skRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)scale, (int)scale);
-                            spriteBatch.Draw(Pendoku.ScreenManager.Star, skRect, new Color(Color.White,alpha));
+                            Rectangle starRect = new Rectangle((int)nextIconPos.X, (int)nextIconPos.Y, (int)iconSize, (int)iconSize);
+                            spriteBatch.Draw(Pendoku.ScreenManager.Star, starRect, new Color(Color.White,alpha));
                         }
 
                     }
@@ -415,12 +415,12 @@ namespace Pendoku
         /// text as an outline. Changing the origin moves the text in the opposite direction. tBlack
         /// carries the transition alpha, so the outline fades with the screen.
         /// </summary>
-        private static void drawOutlined(SpriteBatch spriteBatch, SpriteFont font, string difString, Vector2 diffPosition, Vector2 diffOrigin, float scale, Color color)
+        private static void drawOutlined(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Vector2 origin, float scale, Color color)
         {
             Vector2 translate = new Vector2(0.75f, 0.75f);
-            spriteBatch.DrawString(font, difString, diffPosition, tBlack, 0, diffOrigin - translate, scale, 0, 0);
-            spriteBatch.DrawString(font, difString, diffPosition, tBlack, 0, diffOrigin + translate, scale, 0, 0);
-            spriteBatch.DrawString(font, difString, diffPosition, color, 0, diffOrigin, scale, 0, 0);
+            spriteBatch.DrawString(font, text, position, tBlack, 0, origin - translate, scale, 0, 0);
+            spriteBatch.DrawString(font, text, position, tBlack, 0, origin + translate, scale, 0, 0);
+            spriteBatch.DrawString(font, text, position, color, 0, origin, scale, 0, 0);
         }
         /// <summary>
         /// Responds to user input, changing the selected entry accordingly.
@@ -459,9 +459,6 @@ namespace Pendoku
                 isLegendVisible = false;
             }
 
-            bool menuLeft = input.MenuLeft;
-
-            bool menuRight = input.MenuRight;
             base.HandleInput(input);
         }
 
