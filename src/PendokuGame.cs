@@ -98,14 +98,12 @@ namespace Pendoku
                 using (StorageContainer container = StorageDevice.OpenContainer("Pendoku Preferences"))
                 {
                     string filename = Path.Combine(container.Path, "player.dat");
-                    PrefFile pref = new PrefFile();
-                    pref = prefs;
                     // FileMode.Create truncates an existing player.dat, so a failed Serialize
                     // leaves a partial file rather than the old one.
                     using (FileStream f = File.Open(filename, FileMode.Create))
                     {
                         XmlSerializer xml = new XmlSerializer(typeof(PrefFile));
-                        xml.Serialize(f, pref);
+                        xml.Serialize(f, prefs);
                     }
                 }
                 return true;
@@ -467,10 +465,9 @@ namespace Pendoku
             if (StorageDevice != null &&
                 StorageDevice.IsConnected)
             {
-                bool savegameexists = false;
                 StorageContainer container = StorageDevice.OpenContainer("Pendoku Savedata");
                 string filename = Path.Combine(container.Path, "pendoku.sav");
-                savegameexists = File.Exists(filename);
+                bool savegameexists = File.Exists(filename);
                 container.Dispose();
                 return savegameexists;
             }
