@@ -235,9 +235,9 @@ namespace Pendoku
             float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
 
             if (ScreenState == ScreenState.TransitionOn)
-                position.Y += (float)transitionOffset * 256;
+                position.Y += transitionOffset * 256;
             else
-                position.Y += (float)transitionOffset * 512;
+                position.Y += transitionOffset * 512;
 
 
             // Draw each menu entry in turn.
