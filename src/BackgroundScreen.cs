@@ -102,16 +102,16 @@ namespace Pendoku
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            Rectangle sourceRectangle = new Rectangle(0, 0, viewport.Width, viewport.Height);
+            Rectangle fullscreen = new Rectangle(0, 0, viewport.Width, viewport.Height);
             byte fade = TransitionAlpha;
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Tinting with the transition alpha as grey fades the picture from and to black during
             // transitions.
-            spriteBatch.Draw(backgroundTexture, sourceRectangle, new Color(fade, fade, fade));
+            spriteBatch.Draw(backgroundTexture, fullscreen, new Color(fade, fade, fade));
             // A translucent grey layer over the picture mutes it behind the menus.
-            spriteBatch.Draw(blankTexture, sourceRectangle, new Color(0.75f,0.75f,0.75f,0.25f));
+            spriteBatch.Draw(blankTexture, fullscreen, new Color(0.75f,0.75f,0.75f,0.25f));
          
 			spriteBatch.End();
         }

@@ -40,9 +40,9 @@ namespace Pendoku
             // PendokuGame.player.
             for (int i = 0; i < 4; i++)
             {
-                GamePadButtons Buttons = input.CurrentGamePadStates[i].Buttons;
+                GamePadButtons buttons = input.CurrentGamePadStates[i].Buttons;
 
-                if (Buttons.Start == ButtonState.Pressed || input.CurrentGamePadStates[i].Buttons.A == ButtonState.Pressed)
+                if (buttons.Start == ButtonState.Pressed || input.CurrentGamePadStates[i].Buttons.A == ButtonState.Pressed)
                 {
                     PendokuGame.player = (PlayerIndex)i;
                         // The first pad found leaves the splash; the menu added then takes the
