@@ -93,8 +93,6 @@ namespace Pendoku
         /// </summary>
         void GamerJoinedEventHandler(object sender, GamerJoinedEventArgs e)
         {
-            int gamerIndex = networkSession.AllGamers.IndexOf(e.Gamer);
-
             // Each joined gamer gets an empty high-score file in its Tag, ready to be filled from
             // that gamer's data.
             e.Gamer.Tag = new PendokuGame.HighScoreFile();
@@ -136,14 +134,14 @@ namespace Pendoku
                         return false;
                     }
 
-                    foreach (AvailableNetworkSession FoundSession in availableSessions)
+                    foreach (AvailableNetworkSession foundSession in availableSessions)
                     {
 
                         // Skips hosts already joined once, so repeated calls move on to a session
                         // from a host not yet seen.
-                        if (!whoHaveISeen.Contains(FoundSession.HostGamertag))
+                        if (!whoHaveISeen.Contains(foundSession.HostGamertag))
                         {
-                            networkSession = NetworkSession.Join(FoundSession);
+                            networkSession = NetworkSession.Join(foundSession);
 
                             HookSessionEvents();
 
