@@ -34,7 +34,6 @@ namespace Pendoku
         /// The saved int is cast straight back to the enum, so it is assumed to be 0 to 3.
         /// </summary>
         public Difficulty currentDifficulty = (Difficulty)PendokuGame.prefs.Difficulty;
-        public bool highlightErrors = PendokuGame.prefs.HighlightErrors;
 
         /// <summary>
         /// Constructs the options screen on top of the background screen.
