@@ -312,8 +312,6 @@ namespace Pendoku
 
             if (PendokuGame.prefs.Frobnicate)
             {
-                Vector2 screenCenter = new Vector2(rectangle.Center.X, rectangle.Center.Y);
-
                 // Rotated by 180 degrees and mirrored horizontally
                 spriteBatch.Draw(drawBuffer, rectangle, null, Color.White, MathHelper.Pi, new Vector2(drawBuffer.Width, drawBuffer.Height), SpriteEffects.FlipHorizontally, 0.0f);
             }

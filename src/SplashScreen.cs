@@ -120,7 +120,7 @@ namespace Pendoku
             float Pulsate = (float)Math.Sin(Time * 3) + 1;
 
             // Fade the popup alpha during transitions.
-            Microsoft.Xna.Framework.Color color = new Microsoft.Xna.Framework.Color(TransitionAlpha, TransitionAlpha, TransitionAlpha);
+            Color color = new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha);
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
